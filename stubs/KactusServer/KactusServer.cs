@@ -67,8 +67,8 @@ namespace KactusServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Console.WriteLine("ProgramLogin: " + (pDataIN != null && pDataIN.Length > 0 ? pDataIN[0] : ""));
             string usuario = pDataIN != null && pDataIN.Length > 0 ? Convert.ToString(pDataIN[0]) : "";
+            Console.WriteLine("ProgramLogin: " + usuario);
             pDataOUT = null;
             pStError = "";
             if (usuario == "")
