@@ -32,7 +32,7 @@ namespace KactusServer
         public static ServiceHost AbrirHost(int pPuerto)
         {
             var host = new ServiceHost(typeof(KactusService));
-            host.AddServiceEndpoint(typeof(IKactusWcfService), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + pPuerto + "/");
+            host.AddServiceEndpoint(typeof(IKactusWcfService), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + pPuerto + "/");
             host.Open();
             return host;
         }
