@@ -9,7 +9,7 @@ namespace KNmKsedeBD
     [Guid("A515FBC0-F010-4FC0-BEEF-8D5449CA654E")]
     public interface IKNmKsede
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -31,8 +31,8 @@ namespace KNmKsedeBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KNmKsede()
@@ -41,19 +41,19 @@ namespace KNmKsedeBD
 
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA; 
-            g_valueB = valueB;
+            g_servidor = pStServidor; 
+            g_puerto = pStPuerto;
 
-            var wcfDiscovery = new ServiceWrapper<ServiceReference.IKactusWcfService>(valueA, valueB);
+            var wcfDiscovery = new ServiceWrapper<ServiceReference.IKactusWcfService>(pStServidor, pStPuerto);
 
             com = wcfDiscovery.Channel;
         }
