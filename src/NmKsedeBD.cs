@@ -53,9 +53,7 @@ namespace KNmKsedeBD
             g_servidor = pStServidor; 
             g_puerto = pStPuerto;
 
-            var wcfDiscovery = new ServiceWrapper<ServiceReference.IKactusWcfService>(pStServidor, pStPuerto);
-
-            com = wcfDiscovery.Channel;
+            com = new ServiceWrapper<ServiceReference.IKactusWcfService>(pStServidor, pStPuerto).Channel;
         }
 
         //----------------------------------------------------------------------------------------------------
@@ -279,10 +277,9 @@ namespace KNmKsedeBD
             {
                 g_data_in = p_data_in;
 
-                object[] pVADatain = (object[])p_data_in;
                 object[] pVADataout;
 
-                int rt = com.ProgramLogin(pVADatain, out pVADataout, out p_txtError);
+                int rt = com.ProgramLogin((object[])p_data_in, out pVADataout, out p_txtError);
 
                 p_data_out = pVADataout;
                 return rt;
@@ -398,9 +395,8 @@ namespace KNmKsedeBD
         {
             try
             {
-                object[] pArrProgramaIn = (object[])pArrPrograma;    
                 object[] pDataOut;
-                com.BuscarPathProgramaArreglo(pArrProgramaIn, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
                 pDataOUT = pDataOut;
             }
             catch (System.ServiceModel.FaultException hFE)
@@ -425,9 +421,7 @@ namespace KNmKsedeBD
         {
             try
             {
-                object[] pDataIn = (object[])pDataIN;
-                int rt = com.GenerarRMT(pDataIn);
-                return rt;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException hFE)
             {
@@ -451,8 +445,7 @@ namespace KNmKsedeBD
         {
             try
             {
-                object[] pDataIn = (object[])pDataIN;
-                com.AsignaEmpresa(pDataIn);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException hFE)
             {
@@ -476,9 +469,8 @@ namespace KNmKsedeBD
         {
             try
             {
-                object[] pDataIn = (object[])pDataIN;
                 object[] pDatOut;
-                int rt = com.EjecutarSQL(pDataIn, out pDatOut, out pStError);
+                int rt = com.EjecutarSQL((object[])pDataIN, out pDatOut, out pStError);
                 pDataOUT = pDatOut;
                 return rt;
             }
@@ -489,18 +481,16 @@ namespace KNmKsedeBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object[] pDataIn = (object[])pDataIN;
                 object[] pDatOut;
-                int rt = com.EjecutarSQL(pDataIn, out pDatOut, out pStError);
+                int rt = com.EjecutarSQL((object[])pDataIN, out pDatOut, out pStError);
                 pDataOUT = pDatOut;
                 return rt;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] pDataIn = (object[])pDataIN;
                 object[] pDatOut;
-                int rt = com.EjecutarSQL(pDataIn, out pDatOut, out pStError);
+                int rt = com.EjecutarSQL((object[])pDataIN, out pDatOut, out pStError);
                 pDataOUT = pDatOut;
                 return rt;
             }
